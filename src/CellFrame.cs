@@ -263,7 +263,6 @@ namespace RegisterWindowBuilder
                         case "NumericTxbx":
                             #region---------------------------- Numeric Text box ---------------------------
                             NumericUpDown numbrtxbx = new NumericUpDown();
-                            numbrtxbx.AutoSize = true;
                             Label numbrlbl = new Label();
                             numbrlbl.AutoSize = true;
                             numbrlbl.Text = ri.FieldNames[i];

@@ -6,7 +6,7 @@ using System.IO;
 using System.Windows.Forms;
 using System.Reflection;
 using Microsoft.CSharp;
-using RegWin;
+using static RegisterWindowBuilder.RegWin;
 
 
 namespace RegisterWindowBuilder
