@@ -144,9 +144,9 @@ namespace RegisterWindowBuilder
                 this.tbl.AutoSize = true;
                 this.tbl.AutoSizeMode = AutoSizeMode.GrowAndShrink;
 
-                // element_counter indexes ri.SettingsTags across the whole register. A toggle or
-                // list field consumes 2^Length tags, and a reserved or error field consumes one. A
-                // 1-bit toggle at 0 uses tags 0 and 1, so the next field starts at 2.
+                // element_counter indexes ri.SettingsTags across the whole register. A toggle,
+                // failed toggle or list field consumes 2^Length tags, and a reserved field consumes
+                // one. A 1-bit toggle at 0 uses tags 0 and 1, so the next field starts at 2.
                 int element_counter = 0;
                 for (int i = 0; i < ri.FieldNames.Count; i++)
                 {
@@ -300,8 +300,9 @@ namespace RegisterWindowBuilder
                             macbx.ForeColor = System.Drawing.Color.FromArgb(((int)(((byte)(123)))), ((int)(((byte)(125)))), ((int)(((byte)(123)))));
                             macbx.IndentHeight = 6;
                             // The slider range grows with the field length. Length 3 gives Maximum
-                            // 8, and the next lines put ticks at every 4.
-                            macbx.Maximum = Convert.ToInt32(Math.Pow(2, Convert.ToInt32(ri.Length[i])));
+                            // 7, the largest value the field holds, and the next lines put ticks at
+                            // every 3.
+                            macbx.Maximum = Convert.ToInt32(Math.Pow(2, Convert.ToInt32(ri.Length[i]))) - 1;
                             macbx.Minimum = 0;
                             macbx.Name = ri.FieldNames[i].Replace(' ', '_') + "macSldr";
                             macbx.Size = new System.Drawing.Size(100, 47);
@@ -361,7 +362,8 @@ namespace RegisterWindowBuilder
                             break;
                         case "RegisterError":
                             #region------------------ Error occured on processing register field ----------------
-                            element_counter++;
+                            // A failed toggle still used 2^Length settings in CodeBuilder.
+                            element_counter = element_counter + Convert.ToInt32(Math.Pow(2, Convert.ToInt32(ri.Length[i])));
                             Label err_lbl = new Label();
                             err_lbl.AutoSize = true;
                             err_lbl.Text = "-- ERROR ON THIS BITFIELD --";

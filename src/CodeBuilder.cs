@@ -478,7 +478,7 @@ class CompiledFunction0
                             }
                             string errorString = String.Join("", errorList);
                             MessageBox.Show(errorString, "Compilation Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
-                            Form.ActiveForm.ActiveMdiChild.Close();
+                            Application.OpenForms[0].ActiveMdiChild.Close();
                             return;
                         }
 
