@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Windows.Forms;
 using Analog.ADIUSBi.ADIUSBi;
 using Xunit;
@@ -16,8 +17,14 @@ namespace RegisterWindowBuilder.Tests
     /// </summary>
     static class Harness
     {
+        /// <summary>
+        /// A new main window, the first open form as in the program: capture windows that
+        /// earlier tests left open are closed.
+        /// </summary>
         public static RegWin Start()
         {
+            foreach (Form form in Application.OpenForms.Cast<Form>().ToList())
+                form.Dispose();
             RegWin win = new RegWin();
             win.Show();
             return win;
@@ -60,6 +67,27 @@ namespace RegisterWindowBuilder.Tests
         public static void Click(Control root, string name)
         {
             Find<Button>(root, name).PerformClick();
+        }
+
+        public static void Menu(RegWin win, string menu, string item)
+        {
+            ToolStripMenuItem top = win.MainMenuStrip.Items.Cast<ToolStripMenuItem>().Single(i => i.Text == menu);
+            top.DropDownItems.Cast<ToolStripItem>().Single(i => i.Text == item).PerformClick();
+        }
+
+        /// <summary>
+        /// Types text into the write box of a register, a key at a time, as the box lets it in.
+        /// </summary>
+        public static void Type(Control root, string register, string text)
+        {
+            TextBox box = Find<TextBox>(root, register + "Writetxbxw");
+            foreach (char key in text)
+            {
+                KeyPressEventArgs press = new KeyPressEventArgs(key);
+                typeof(Control).GetMethod("OnKeyPress", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(box, new object[] { press });
+                if (!press.Handled)
+                    box.Text += key;
+            }
         }
 
         /// <summary>
