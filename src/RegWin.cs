@@ -32,12 +32,12 @@ namespace RegisterWindowBuilder
             public int Read { get; set; }
             public int Write { get; set; }
             public int Bitlength { get; set; }
-            public List<string> FieldNames = new List<string>();
-            public List<string> FieldType = new List<string>();
-            public List<string> Length = new List<string>();
-            public List<string> Value = new List<string>();
-            public List<string> SettingsTags = new List<string>();
-            public List<string> SettingsValues = new List<string>();
+            public List<string> FieldNames { get; set; } = new List<string>();
+            public List<string> FieldType { get; set; } = new List<string>();
+            public List<string> Length { get; set; } = new List<string>();
+            public List<string> Value { get; set; } = new List<string>();
+            public List<string> SettingsTags { get; set; } = new List<string>();
+            public List<string> SettingsValues { get; set; } = new List<string>();
         }
 
         public RegWin()
@@ -66,12 +66,15 @@ namespace RegisterWindowBuilder
 
         private void ShowFileDialog(FileDialog dialog, Action<string> use)
         {
-            dialog.Filter = "XML files (*.xml)|*.xml|All files (*.*)|*.*";
-            // The run-time compile finds its libraries in the current directory.
-            dialog.RestoreDirectory = true;
-            if (dialog.ShowDialog(this) == DialogResult.OK)
+            using (dialog)
             {
-                use(dialog.FileName);
+                dialog.Filter = "XML files (*.xml)|*.xml|All files (*.*)|*.*";
+                // The run-time compile finds its libraries in the current directory.
+                dialog.RestoreDirectory = true;
+                if (dialog.ShowDialog(this) == DialogResult.OK)
+                {
+                    use(dialog.FileName);
+                }
             }
         }
 

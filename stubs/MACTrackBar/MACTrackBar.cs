@@ -12,6 +12,7 @@ namespace EConTech.Windows.MACUI
     public class MACTrackBar : Control
     {
         private int _value;
+        private Color _trackerColor;
 
         public MACTrackBar()
         {
@@ -40,7 +41,6 @@ namespace EConTech.Windows.MACUI
             get { return _trackerColor; }
             set { _trackerColor = value; Invalidate(); }
         }
-        private Color _trackerColor;
 
         /// <summary>
         /// The value this slider started from, the register it edits, the index of its field in
