@@ -174,8 +174,9 @@ namespace Analog.FixInt
             Package package = new Package();
             package.address = Address;
             package.values = new byte[BytesCount];
-            for (int i = 0; write && i < BytesCount; i++)
-                package.values[i] = (byte)(Bits >> (8 * (BytesCount - 1 - i)));
+            ulong bits = write ? Bits : 0;
+            for (int i = 0; i < BytesCount; i++)
+                package.values[i] = (byte)(bits >> (8 * (BytesCount - 1 - i)));
             return package;
         }
 
