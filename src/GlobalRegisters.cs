@@ -12,6 +12,7 @@ namespace RegisterWindowBuilder
         public GlobalRegisters(object owner, string name)
             : base(owner, name, new IRegister[] { })
         {
+            Initialize();
         }
 
         public GlobalRegisters()

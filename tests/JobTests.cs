@@ -169,6 +169,7 @@ namespace RegisterWindowBuilder.Tests
             Assert.Equal(0x40F6u, run.Address);
             Assert.Equal("00000001", run.DataString);
             Assert.Equal(1, run.GetField("Engine Run").Data);
+            Assert.Equal("00000001", new GlobalRegisters(this, "Sound Engine").SoundEngineRunReg.DataString);
         }
     }
 }
