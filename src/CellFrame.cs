@@ -267,14 +267,17 @@ namespace RegisterWindowBuilder
                             numbrlbl.AutoSize = true;
                             numbrlbl.Text = ri.FieldNames[i];
                             numbrtxbx.Name = ri.FieldNames[i].Replace(' ', '_') + "nmtxbx";
-                            // The range is fixed at 0 to 65535 whatever the field length.
-                            numbrtxbx.Maximum = new decimal(65535);
+                            // The range ends at the largest value the field holds, and at 65535
+                            // for a field of 16 bits or more.
+                            numbrtxbx.Maximum = new decimal(Math.Min(65535, Math.Pow(2, Convert.ToInt32(ri.Length[i])) - 1));
                             numbrtxbx.Minimum = new decimal(0);
 
                             #region hook up to register fields
                             temp = assy.GetType().InvokeMember(ri.Name.Replace(' ', '_').ToUpper(), BindingFlags.DeclaredOnly | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.GetProperty, null, assy, null);
                             baseBits = temp as Analog.FixInt.BaseBitsField;
+                            baseBits.DataChanged -= new EventHandler(_invoked_register_ckbx_DataChanged);
                             baseBits.DataChanged += new EventHandler(_invoked_register_ckbx_DataChanged);
+                            ((Analog.FixInt.Register)temp).ReadBack -= new EventHandler(_invoked_register_ReadBack);
                             ((Analog.FixInt.Register)temp).ReadBack += new EventHandler(_invoked_register_ReadBack);
                             #endregion
                             MyTableLayout numericTable = new MyTableLayout();
@@ -647,8 +650,8 @@ namespace RegisterWindowBuilder
 
         /// <summary>
         /// Scans the whole document. On a chip name mismatch, the reader is closed and the loop
-        /// stops, so no register after that point is applied. The reader is closed on every path
-        /// out of this method.
+        /// stops, so no register after that point is applied. The reader is closed at the end; on
+        /// an exception the caller, which owns it, disposes it.
         /// </summary>
         public void LoadSettings(XmlTextReader SettingsFile, string chipname)
         {

@@ -168,7 +168,10 @@ namespace RegisterWindowBuilder
             CellFrame frame = ActiveMdiChild as CellFrame;
             if (frame != null)
             {
-                frame.LoadSettings(new XmlTextReader(path), frame.Text);
+                using (XmlTextReader reader = new XmlTextReader(path))
+                {
+                    frame.LoadSettings(reader, frame.Text);
+                }
             }
         }
     }
