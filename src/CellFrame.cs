@@ -23,8 +23,8 @@ namespace RegisterWindowBuilder
         private int _I2C_Address;
         private string _communication;
         /// <summary>
-        /// The number of address bytes placed before the data on writes and sent on I2C and SPI_M
-        /// reads.
+        /// The number of address bytes placed before the data on writes and sent on I2C, SPI_L and
+        /// SPI_M reads.
         /// </summary>
         private int _NumRegAddrBytes = 2;
         private List<TextBox> list_txtbx_read = new List<TextBox>();
@@ -196,9 +196,13 @@ namespace RegisterWindowBuilder
                             // not found, and the call throws if no such property exists.
                             temp = assy.GetType().InvokeMember(ri.Name.Replace(' ', '_').ToUpper(), BindingFlags.DeclaredOnly | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.GetProperty, null, assy, null);
                             // The `as` cast yields null if the register is not a BaseBitsField,
-                            // and the subscription on the next line would then throw.
+                            // and the subscription on the next line would then throw. Each handler
+                            // is removed before it is added, so a register with several field
+                            // controls is written and read once per change, not once per control.
                             baseBits = temp as Analog.FixInt.BaseBitsField;
+                            baseBits.DataChanged -= new EventHandler(_invoked_register_ckbx_DataChanged);
                             baseBits.DataChanged += new EventHandler(_invoked_register_ckbx_DataChanged);
+                            ((Analog.FixInt.Register)temp).ReadBack -= new EventHandler(_invoked_register_ReadBack);
                             ((Analog.FixInt.Register)temp).ReadBack += new EventHandler(_invoked_register_ReadBack);
 
                             // The unchecked text is SettingsTags[TagPointer] and the checked text
@@ -244,7 +248,9 @@ namespace RegisterWindowBuilder
                             #region hook up to register fields
                             temp = assy.GetType().InvokeMember(ri.Name.Replace(' ', '_').ToUpper(), BindingFlags.DeclaredOnly | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.GetProperty, null, assy, null);
                             baseBits = temp as Analog.FixInt.BaseBitsField;
+                            baseBits.DataChanged -= new EventHandler(_invoked_register_ckbx_DataChanged);
                             baseBits.DataChanged += new EventHandler(_invoked_register_ckbx_DataChanged);
+                            ((Analog.FixInt.Register)temp).ReadBack -= new EventHandler(_invoked_register_ReadBack);
                             ((Analog.FixInt.Register)temp).ReadBack += new EventHandler(_invoked_register_ReadBack);
                             #endregion
                             MyTableLayout comboTable = new MyTableLayout();
@@ -329,7 +335,9 @@ namespace RegisterWindowBuilder
                             #region hook up to register fields
                             temp = assy.GetType().InvokeMember(ri.Name.Replace(' ', '_').ToUpper(), BindingFlags.DeclaredOnly | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.GetProperty, null, assy, null);
                             baseBits = temp as Analog.FixInt.BaseBitsField;
+                            baseBits.DataChanged -= new EventHandler(_invoked_register_ckbx_DataChanged);
                             baseBits.DataChanged += new EventHandler(_invoked_register_ckbx_DataChanged);
+                            ((Analog.FixInt.Register)temp).ReadBack -= new EventHandler(_invoked_register_ReadBack);
                             ((Analog.FixInt.Register)temp).ReadBack += new EventHandler(_invoked_register_ReadBack);
                             #endregion
 
@@ -793,8 +801,8 @@ namespace RegisterWindowBuilder
                         break;
                     case "SPI":
                         // SPI reads send a single address byte: the low 8 bits of the address, so
-                        // 0x1234 sends 0x34. I2C and SPI_M send the full _NumRegAddrBytes address
-                        // built above.
+                        // 0x1234 sends 0x34. I2C, SPI_L and SPI_M send the full _NumRegAddrBytes
+                        // address built above.
                         address_rw = new byte[1];
                         address_rw[0] = (Byte)package.address;
                         if (USBi.SPIReadData(ref yourarray, _val_length, ref address_rw, _val_length, _I2C_Address, CommsFormat.SPI))
@@ -806,8 +814,9 @@ namespace RegisterWindowBuilder
                             catch { };
                         };
                         break;
+                    case "SPI_L":
                     case "SPI_M":
-                        if (USBi.ReadData(ref yourarray, _val_length, ref address_rw, _val_length, (int)reg.Address, CommsFormat.SPIMotoloraMode, true))
+                        if (USBi.ReadData(ref yourarray, _val_length, ref address_rw, _val_length, (int)reg.Address, this._communication == "SPI_L" ? CommsFormat.SPILittleEnd : CommsFormat.SPIMotoloraMode, true))
                         {
                             try
                             {

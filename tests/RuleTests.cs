@@ -74,11 +74,12 @@ namespace RegisterWindowBuilder.Tests
         [Theory]
         [InlineData("I2C", "I2C write 0x38: 00 12 05", "I2C read 0x38 at 00 12: 05")]
         [InlineData("SPI", "SPI write 0x38: 00 12 05", "SPI read 0x38 at 12: 05")]
-        [InlineData("SPI_L", "SPILittleEnd write 0x12: 00 12 05", null)]
+        [InlineData("SPI_L", "SPILittleEnd write 0x12: 00 12 05", "SPILittleEnd read 0x12 at 00 12: 05")]
         [InlineData("SPI_M", "SPIMotoloraMode write 0x12: 00 12 05", "SPIMotoloraMode read 0x12 at 00 12: 05")]
         public void EachBusSendsTheAddressBytesMostSignificantFirstThenTheValue(string bus, string write, string read)
         {
-            string map = Harness.Map("<field fname=\"Value\" length=\"8\" type=\"NumericTxbx\" value=\"0\"/>", bus, "BusChip");
+            string map = Harness.Map("<field fname=\"Level\" length=\"4\" type=\"Slider\" value=\"0\"/>" +
+                "<field fname=\"Value\" length=\"4\" type=\"NumericTxbx\" value=\"0\"/>", bus, "BusChip");
             using (RegWin win = Harness.Start())
             using (StringWriter output = new StringWriter())
             {
@@ -95,8 +96,8 @@ namespace RegisterWindowBuilder.Tests
                     Console.SetOut(console);
                 }
                 string[] lines = output.ToString().Split(new[] { Environment.NewLine }, StringSplitOptions.RemoveEmptyEntries);
-                Assert.Equal(write, lines[0]);
-                Assert.Equal(read, lines.ElementAtOrDefault(1));
+                // Once each, though two field controls show the register.
+                Assert.Equal(new[] { write, read }, lines);
             }
         }
 
