@@ -638,9 +638,9 @@ namespace RegisterWindowBuilder
                     // register name with spaces as underscores, in upper case, matching the lookup
                     // used when building the window.
                     object temp = this.C_code._assembly_properties.GetType().InvokeMember(ri.Name.Replace(' ', '_').ToUpper(), BindingFlags.DeclaredOnly | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.GetProperty, null, this.C_code._assembly_properties, null); Analog.FixInt.Register reg = temp as Analog.FixInt.Register;
-                    // Reserved ("null") fields have no backing field in the register, so "0" is
-                    // stored for them.
-                    if (ri.FieldType[i] != "null")
+                    // Reserved ("null") and failed ("RegisterError") fields have no field of their
+                    // own name in the register, so "0" is stored for them.
+                    if (ri.FieldType[i] != "null" && ri.FieldType[i] != "RegisterError")
                         temp_file.WriteString((reg.GetField(ri.FieldNames[i]).Data).ToString());
                     else
                         temp_file.WriteString("0");
@@ -694,7 +694,7 @@ namespace RegisterWindowBuilder
                     // integer "value" attribute. A missing attribute throws ArgumentNullException
                     // and a non-numeric one throws FormatException.
                     int value = int.Parse(SettingsFile.GetAttribute("value"));
-                    if (SettingsFile.GetAttribute("type") != "null")
+                    if (SettingsFile.GetAttribute("type") != "null" && SettingsFile.GetAttribute("type") != "RegisterError")
                     {
                         (reg.GetField(fieldname)).Data = int.Parse(SettingsFile.GetAttribute("value"));
                     }

@@ -220,8 +220,9 @@ using System.Collections.Specialized;
                                                     " Reserved" + '\x0022' + ", true, " + info.Length[i] + ");"));
                                                 cnt += 1; //increase cnt because a single register field has been created
                                                 break;
+                                            case "NumericTxbx":
                                             case "Slider":
-                                                //i) Instantiate Slider Register Field
+                                                //i) Instantiate Slider or numeric text box Register Field
                                                 initializecomponent.Statements.Add(new CodeSnippetStatement(
                                                 intf + " " +
                                                     info.FieldNames[i].Replace(' ', '_') + " = new " +
@@ -276,6 +277,11 @@ using System.Collections.Specialized;
                                                 cnt += (int)Math.Pow(2, int.Parse(info.Length[i]));
                                                 break;
                                             default:
+                                                //Create a reserved field, as for a failed toggle, because no control fits this type and length
+                                                info.FieldType[i] = "RegisterError";
+                                                initializecomponent.Statements.Add(new CodeSnippetStatement(intf + " " +
+                                                    info.FieldNames[i].Replace(' ', '_') + " = new " + intf + "(" + '\x0022' + info.FieldNames[i] +
+                                                    " Reserved" + '\x0022' + ", true, " + info.Length[i] + ");"));
                                                 cnt += (int)Math.Pow(2, int.Parse(info.Length[i]));
                                                 break;
                                         }
@@ -365,6 +371,11 @@ using System.Collections.Specialized;
                                                 cnt += (int)Math.Pow(2, int.Parse(info.Length[i]));
                                                 break;
                                             default:
+                                                //Create a reserved field, as for a failed toggle, because no control fits this type and length
+                                                info.FieldType[i] = "RegisterError";
+                                                initializecomponent.Statements.Add(new CodeSnippetStatement(intf + " " +
+                                                    info.FieldNames[i].Replace(' ', '_') + " = new " + intf + "(" + '\x0022' + info.FieldNames[i] +
+                                                    " Reserved" + '\x0022' + ", true, " + info.Length[i] + ");"));
                                                 cnt += (int)Math.Pow(2, int.Parse(info.Length[i]));
                                                 break;
                                         }

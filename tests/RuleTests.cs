@@ -54,20 +54,42 @@ namespace RegisterWindowBuilder.Tests
         [Fact]
         public void AMapThatDoesNotCompileShowsItsErrorsAndClosesItsWindow()
         {
-            string twoBitToggle = Harness.Map(
-                "<field fname=\"Pair\" length=\"2\" type=\"CheckBox\" value=\"0\"><setting tag=\"A\" value=\"0\"/><setting tag=\"B\" value=\"1\"/></field>" +
-                "<field fname=\"Rest\" length=\"6\" type=\"null\" value=\"0\"><setting tag=\"Reserved\" value=\"0\"/></field>", chip: "PairChip");
+            string twoNames = Harness.Map(
+                "<field fname=\"Same\" length=\"4\" type=\"NumericTxbx\" value=\"0\"/><field fname=\"Same\" length=\"4\" type=\"NumericTxbx\" value=\"0\"/>",
+                chip: "SameChip");
             string shortList = Harness.Map(
                 "<field fname=\"Short\" length=\"2\" type=\"ComboBox\" value=\"0\"><setting tag=\"A\" value=\"0\"/><setting tag=\"B\" value=\"1\"/></field>" +
                 "<field fname=\"Others\" length=\"6\" type=\"null\" value=\"0\"><setting tag=\"Reserved\" value=\"0\"/></field>", chip: "ShortChip");
             using (RegWin win = Harness.Start())
             {
-                Assert.Equal(new[] { "Compilation Error" }, Harness.Captions(() => win.OpenRegisterMap(twoBitToggle)));
+                Assert.Equal(new[] { "Compilation Error" }, Harness.Captions(() => win.OpenRegisterMap(twoNames)));
                 Assert.Empty(win.MdiChildren);
                 Assert.Equal(new[] { "Register Window Error", "Compilation Error" }, Harness.Captions(() => win.OpenRegisterMap(shortList)));
                 Assert.Empty(win.MdiChildren);
                 Harness.Open(win, "SoundChip.xml");
                 Assert.Single(win.MdiChildren);
+            }
+        }
+
+        [Fact]
+        public void AFieldThatNoControlFitsShowsAnErrorAndIsSavedAndLoadedAsReserved()
+        {
+            string map = Harness.Map(
+                "<field fname=\"Pair\" length=\"2\" type=\"CheckBox\" value=\"0\"><setting tag=\"A\" value=\"0\"/><setting tag=\"B\" value=\"1\"/></field>" +
+                "<field fname=\"Count\" length=\"2\" type=\"NumericTxbx\" value=\"2\"/>" +
+                "<field fname=\"Rest\" length=\"4\" type=\"null\" value=\"0\"><setting tag=\"Reserved\" value=\"0\"/></field>", chip: "PairChip");
+            string settings = Path.Combine(Path.GetTempPath(), "PairSettings.xml");
+            using (RegWin win = Harness.Start())
+            {
+                Assert.Empty(Harness.Captions(() => win.OpenRegisterMap(map)));
+                CellFrame frame = (CellFrame)win.ActiveMdiChild;
+                Assert.Single(Harness.All<Label>(frame), label => label.Text == "-- ERROR ON THIS BITFIELD --");
+                NumericUpDown count = Harness.Find<NumericUpDown>(frame, "Countnmtxbx");
+                Assert.Equal(2, count.Value);
+                win.SaveSettings(settings);
+                count.Value = 1;
+                win.LoadSettings(settings);
+                Assert.Equal(2, count.Value);
             }
         }
 
