@@ -200,8 +200,8 @@ namespace RegisterWindowBuilder
                             // is removed before it is added, so a register with several field
                             // controls is written and read once per change, not once per control.
                             baseBits = temp as Analog.FixInt.BaseBitsField;
-                            baseBits.DataChanged -= new EventHandler(_invoked_register_ckbx_DataChanged);
-                            baseBits.DataChanged += new EventHandler(_invoked_register_ckbx_DataChanged);
+                            baseBits.DataChanged -= new EventHandler(_invoked_register_DataChanged);
+                            baseBits.DataChanged += new EventHandler(_invoked_register_DataChanged);
                             ((Analog.FixInt.Register)temp).ReadBack -= new EventHandler(_invoked_register_ReadBack);
                             ((Analog.FixInt.Register)temp).ReadBack += new EventHandler(_invoked_register_ReadBack);
 
@@ -248,8 +248,8 @@ namespace RegisterWindowBuilder
                             #region hook up to register fields
                             temp = assy.GetType().InvokeMember(ri.Name.Replace(' ', '_').ToUpper(), BindingFlags.DeclaredOnly | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.GetProperty, null, assy, null);
                             baseBits = temp as Analog.FixInt.BaseBitsField;
-                            baseBits.DataChanged -= new EventHandler(_invoked_register_ckbx_DataChanged);
-                            baseBits.DataChanged += new EventHandler(_invoked_register_ckbx_DataChanged);
+                            baseBits.DataChanged -= new EventHandler(_invoked_register_DataChanged);
+                            baseBits.DataChanged += new EventHandler(_invoked_register_DataChanged);
                             ((Analog.FixInt.Register)temp).ReadBack -= new EventHandler(_invoked_register_ReadBack);
                             ((Analog.FixInt.Register)temp).ReadBack += new EventHandler(_invoked_register_ReadBack);
                             #endregion
@@ -281,8 +281,8 @@ namespace RegisterWindowBuilder
                             #region hook up to register fields
                             temp = assy.GetType().InvokeMember(ri.Name.Replace(' ', '_').ToUpper(), BindingFlags.DeclaredOnly | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.GetProperty, null, assy, null);
                             baseBits = temp as Analog.FixInt.BaseBitsField;
-                            baseBits.DataChanged -= new EventHandler(_invoked_register_ckbx_DataChanged);
-                            baseBits.DataChanged += new EventHandler(_invoked_register_ckbx_DataChanged);
+                            baseBits.DataChanged -= new EventHandler(_invoked_register_DataChanged);
+                            baseBits.DataChanged += new EventHandler(_invoked_register_DataChanged);
                             ((Analog.FixInt.Register)temp).ReadBack -= new EventHandler(_invoked_register_ReadBack);
                             ((Analog.FixInt.Register)temp).ReadBack += new EventHandler(_invoked_register_ReadBack);
                             #endregion
@@ -335,8 +335,8 @@ namespace RegisterWindowBuilder
                             #region hook up to register fields
                             temp = assy.GetType().InvokeMember(ri.Name.Replace(' ', '_').ToUpper(), BindingFlags.DeclaredOnly | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.GetProperty, null, assy, null);
                             baseBits = temp as Analog.FixInt.BaseBitsField;
-                            baseBits.DataChanged -= new EventHandler(_invoked_register_ckbx_DataChanged);
-                            baseBits.DataChanged += new EventHandler(_invoked_register_ckbx_DataChanged);
+                            baseBits.DataChanged -= new EventHandler(_invoked_register_DataChanged);
+                            baseBits.DataChanged += new EventHandler(_invoked_register_DataChanged);
                             ((Analog.FixInt.Register)temp).ReadBack -= new EventHandler(_invoked_register_ReadBack);
                             ((Analog.FixInt.Register)temp).ReadBack += new EventHandler(_invoked_register_ReadBack);
                             #endregion
@@ -707,7 +707,7 @@ namespace RegisterWindowBuilder
         /// Runs when a bound register's data changes. It packs the register and sends the address
         /// and value bytes to the device over the selected bus.
         /// </summary>
-        private void _invoked_register_ckbx_DataChanged(object sender, EventArgs e)
+        private void _invoked_register_DataChanged(object sender, EventArgs e)
         {
             Analog.FixInt.Register reg = sender as Analog.FixInt.Register;
             if (reg != null)
@@ -772,7 +772,7 @@ namespace RegisterWindowBuilder
 
                 this.flag = 1;
                 int _val_length = package.values.Length;
-                byte[] yourarray = new byte[_val_length];
+                byte[] read_data = new byte[_val_length];
                 uint addy = package.address;
                 byte[] address_rw = new byte[this._NumRegAddrBytes];
                 int address_rw_Counter = 0;
@@ -787,14 +787,14 @@ namespace RegisterWindowBuilder
                 switch (this._communication)
                 {
                     case "I2C":
-                        if (USBi.ReadData(ref yourarray, _val_length, ref address_rw, _val_length, _I2C_Address, default(CommsFormat), this.RegAddress_Size))
+                        if (USBi.ReadData(ref read_data, _val_length, ref address_rw, _val_length, _I2C_Address, default(CommsFormat), this.RegAddress_Size))
                         {
                             // A SetBytes failure is swallowed and the register keeps its previous
                             // contents. A ReadData that returns false also leaves the register
                             // unchanged.
                             try
                             {
-                                ((Analog.FixInt.Register)reg).SetBytes(yourarray, 0);
+                                ((Analog.FixInt.Register)reg).SetBytes(read_data, 0);
                             }
                             catch { };
                         };
@@ -805,22 +805,22 @@ namespace RegisterWindowBuilder
                         // address built above.
                         address_rw = new byte[1];
                         address_rw[0] = (Byte)package.address;
-                        if (USBi.SPIReadData(ref yourarray, _val_length, ref address_rw, _val_length, _I2C_Address, CommsFormat.SPI))
+                        if (USBi.SPIReadData(ref read_data, _val_length, ref address_rw, _val_length, _I2C_Address, CommsFormat.SPI))
                         {
                             try
                             {
-                                ((Analog.FixInt.Register)reg).SetBytes(yourarray, 0);
+                                ((Analog.FixInt.Register)reg).SetBytes(read_data, 0);
                             }
                             catch { };
                         };
                         break;
                     case "SPI_L":
                     case "SPI_M":
-                        if (USBi.ReadData(ref yourarray, _val_length, ref address_rw, _val_length, (int)reg.Address, this._communication == "SPI_L" ? CommsFormat.SPILittleEnd : CommsFormat.SPIMotoloraMode, true))
+                        if (USBi.ReadData(ref read_data, _val_length, ref address_rw, _val_length, (int)reg.Address, this._communication == "SPI_L" ? CommsFormat.SPILittleEnd : CommsFormat.SPIMotoloraMode, true))
                         {
                             try
                             {
-                                ((Analog.FixInt.Register)reg).SetBytes(yourarray, 0);
+                                ((Analog.FixInt.Register)reg).SetBytes(read_data, 0);
                             }
                             catch { };
                         };
@@ -938,8 +938,8 @@ namespace RegisterWindowBuilder
                         {
                            txt.Text = reg.DataString;
                            txt.Text = tempwnd.FormatIntoEight(txt.Text);
-                           long stuff = tempwnd.BinToDecimal(txt.Text);
-                           txt.Text = stuff.ToString();
+                           long decimal_value = tempwnd.BinToDecimal(txt.Text);
+                           txt.Text = decimal_value.ToString();
                         }
                     }
                    
@@ -958,8 +958,8 @@ namespace RegisterWindowBuilder
                     {
                         txt.Text = reg.DataString;
                         txt.Text = parent.capture_regwin.FormatIntoEight(txt.Text);
-                        long stuff = parent.capture_regwin.BinToDecimal(txt.Text);
-                        txt.Text = stuff.ToString();
+                        long decimal_value = parent.capture_regwin.BinToDecimal(txt.Text);
+                        txt.Text = decimal_value.ToString();
                     }
                 }
             }
@@ -1139,17 +1139,17 @@ namespace RegisterWindowBuilder
             else
             {
 
-                CaptureWnd test = new CaptureWnd();
+                CaptureWnd tempwnd = new CaptureWnd();
                 string temp = "";
-                if (test.hEXToolStripMenuItem1.Checked == true)
+                if (tempwnd.hEXToolStripMenuItem1.Checked == true)
                 {
                     temp = "\b0123456789abcdefABCDEF";
                 }
-                else if (test.dECToolStripMenuItem1.Checked == true)
+                else if (tempwnd.dECToolStripMenuItem1.Checked == true)
                 {
                     temp = "\b0123456789";
                 }
-                else if (test.bINToolStripMenuItem1.Checked == true)
+                else if (tempwnd.bINToolStripMenuItem1.Checked == true)
                 {
                     temp = "\b01";
                 }

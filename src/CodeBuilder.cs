@@ -18,7 +18,7 @@ namespace RegisterWindowBuilder
         //Private Variables//
         /////////////////////
         public Object _assembly_properties;
-        private CompilerResults ex;
+        private CompilerResults registerResults;
         private CompilerResults cr;
         ///////////////////////////
         //Protected Class Members//
@@ -88,9 +88,9 @@ using System.Collections.Specialized;
             globalmap.Name = "SpecMap";
             globalmap.TypeAttributes = TypeAttributes.Public;
 
-            CodeConstructor repeatmap_constructor = new CodeConstructor();
-            repeatmap_constructor.Attributes = MemberAttributes.Public;
-            repeatmap_constructor.BaseConstructorArgs.Add(new CodeArgumentReferenceExpression());
+            CodeConstructor globalmap_constructor = new CodeConstructor();
+            globalmap_constructor.Attributes = MemberAttributes.Public;
+            globalmap_constructor.BaseConstructorArgs.Add(new CodeArgumentReferenceExpression());
 
 
             //8) Create the declaration of each register field
@@ -105,12 +105,12 @@ using System.Collections.Specialized;
             //9) Create the globalmap constructor.
             foreach (RegisterInfo info in parameters)
             {
-                repeatmap_constructor.Statements.Add(new CodeSnippetStatement(
+                globalmap_constructor.Statements.Add(new CodeSnippetStatement(
                 info.Name.Replace(' ', '_') + " = new MemoryField(" + info.Address_Start + ", " + info.Address_Stop +
                 ", " + info.Write + ", " + info.Read + ", " + '\x0022' + info.Alias + '\x0022' + ");"));
             }
 
-            globalmap.Members.Add(repeatmap_constructor);
+            globalmap.Members.Add(globalmap_constructor);
             //
             //10) Create globalRegisters class that inherits from RegisterGroup
             CodeTypeDeclaration globalRegisterClass = new CodeTypeDeclaration();
@@ -449,7 +449,7 @@ using System.Collections.Specialized;
                         StreamReader sourceFile = new StreamReader(currentdir + name + m_Suffix);
                         String myFile = sourceFile.ReadToEnd();
                         sourceFile.Close();
-                        ex = iCodeCompiler.CompileAssemblyFromSource(compilerParameters, myFile);
+                        registerResults = iCodeCompiler.CompileAssemblyFromSource(compilerParameters, myFile);
 
                         //Make sure you enter-in the actual assembly you want to create as follows:
                         string sAssemblySource =
@@ -480,12 +480,12 @@ class CompiledFunction0
                         //////////////////////////////////////////////
                         //Check for errors in code compiling process//
                         //////////////////////////////////////////////
-                        if (ex.Errors.Count > 0)
+                        if (registerResults.Errors.Count > 0)
                         {
-                            string[] errorList = new string[ex.Errors.Count];
-                            for (int count = 0; count < ex.Errors.Count; count++)
+                            string[] errorList = new string[registerResults.Errors.Count];
+                            for (int count = 0; count < registerResults.Errors.Count; count++)
                             {
-                                errorList[count] = ex.Errors[count].ErrorText + "\n";
+                                errorList[count] = registerResults.Errors[count].ErrorText + "\n";
                             }
                             string errorString = String.Join("", errorList);
                             MessageBox.Show(errorString, "Compilation Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
@@ -497,8 +497,8 @@ class CompiledFunction0
                         //Create an Instance of the Dynamic//
                         //C# Classes                      //
                         ////////////////////////////////////
-                        ex.CompiledAssembly.CreateInstance("RegisterWindowBuilderIC.SpecMap");
-                        _assembly_properties = ex.CompiledAssembly.CreateInstance("RegisterWindowBuilderIC.GlobalRegisters");
+                        registerResults.CompiledAssembly.CreateInstance("RegisterWindowBuilderIC.SpecMap");
+                        _assembly_properties = registerResults.CompiledAssembly.CreateInstance("RegisterWindowBuilderIC.GlobalRegisters");
                     }
                 }
             }
