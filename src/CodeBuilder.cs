@@ -93,8 +93,8 @@ using System.Collections.Specialized;
             globalmap_constructor.BaseConstructorArgs.Add(new CodeArgumentReferenceExpression());
 
 
-            //8) Create the declaration of each register field
-            //   within the globalmap class.
+            //Create the declaration of each register field
+            //within the globalmap class.
             foreach (RegisterInfo info in parameters)
             {
                 CodeMemberField globalmapmember = new CodeMemberField("MemoryField", info.Name.Replace(' ', '_'));
@@ -102,7 +102,7 @@ using System.Collections.Specialized;
                 globalmap.Members.Add(globalmapmember);
             }
 
-            //9) Create the globalmap constructor.
+            //Create the globalmap constructor.
             foreach (RegisterInfo info in parameters)
             {
                 globalmap_constructor.Statements.Add(new CodeSnippetStatement(
@@ -112,21 +112,21 @@ using System.Collections.Specialized;
 
             globalmap.Members.Add(globalmap_constructor);
             //
-            //10) Create globalRegisters class that inherits from RegisterGroup
+            //Create globalRegisters class that inherits from RegisterGroup
             CodeTypeDeclaration globalRegisterClass = new CodeTypeDeclaration();
             globalRegisterClass.IsClass = true;
             globalRegisterClass.BaseTypes.Add("RegisterGroup");
             globalRegisterClass.Name = "GlobalRegisters";
             globalRegisterClass.TypeAttributes = TypeAttributes.Public;
 
-            //11) Create constructor for class globalRegisters
+            //Create constructor for class globalRegisters
             {
                 CodeConstructor constructor = new CodeConstructor();
                 constructor.Attributes = MemberAttributes.Public;
                 constructor.BaseConstructorArgs.Add(new CodeArgumentReferenceExpression());
                 constructor.Statements.Add(new CodeSnippetStatement("Initialize();"));
 
-                //12) Create class method which will initialize each register field
+                //Create class method which will initialize each register field
                 //+by passing parameters given by XML.
                 {
                     CodeMemberMethod initializecomponent = new CodeMemberMethod();
