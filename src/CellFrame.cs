@@ -305,8 +305,8 @@ namespace RegisterWindowBuilder
                             macbx.DefaultValue = Convert.ToInt32(ri.Value[i]);
                             macbx.BackColor = Color.Transparent;
                             macbx.BorderColor = SystemColors.ActiveBorder;
-                            macbx.Font = new System.Drawing.Font("Verdana", 8.25F, System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
-                            macbx.ForeColor = System.Drawing.Color.FromArgb(((int)(((byte)(123)))), ((int)(((byte)(125)))), ((int)(((byte)(123)))));
+                            macbx.Font = new System.Drawing.Font("Verdana", 8.25F, System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Point, 0);
+                            macbx.ForeColor = System.Drawing.Color.FromArgb(123, 125, 123);
                             macbx.IndentHeight = 6;
                             // The slider range grows with the field length. Length 3 gives Maximum
                             // 7, the largest value the field holds, and the next lines put ticks at
@@ -315,11 +315,11 @@ namespace RegisterWindowBuilder
                             macbx.Minimum = 0;
                             macbx.Name = ri.FieldNames[i].Replace(' ', '_') + "macSldr";
                             macbx.Size = new System.Drawing.Size(100, 47);
-                            macbx.TickColor = System.Drawing.Color.FromArgb(((int)(((byte)(148)))), ((int)(((byte)(146)))), ((int)(((byte)(148)))));
+                            macbx.TickColor = System.Drawing.Color.FromArgb(148, 146, 148);
                             macbx.TickHeight = 4;
                             macbx.TrackerColor = System.Drawing.Color.IndianRed;
                             macbx.TrackerSize = new System.Drawing.Size(16, 16);
-                            macbx.TrackLineColor = System.Drawing.Color.FromArgb(((int)(((byte)(90)))), ((int)(((byte)(93)))), ((int)(((byte)(90)))));
+                            macbx.TrackLineColor = System.Drawing.Color.FromArgb(90, 93, 90);
                             macbx.TrackLineHeight = 3;
                             macbx.TickFrequency = macbx.Maximum / 2;
 
@@ -354,7 +354,7 @@ namespace RegisterWindowBuilder
                             // tbl.Controls, which mac_ValueChanged recolours.
                             macbx.ControlIndex = this.tbl.Controls.Count ;
                            
-                            ((Analog.FixInt.BaseBitsField)(((Analog.FixInt.Register)temp).GetField(ri.FieldNames[i]) as Analog.FixInt.IntField)).BindData(macbx, "Value");
+                            (((Analog.FixInt.Register)temp).GetField(ri.FieldNames[i]) as Analog.FixInt.IntField).BindData(macbx, "Value");
 
                             macbx.ValueChanged += new ValueChangedHandler(mac_ValueChanged);
                             #endregion
@@ -541,7 +541,7 @@ namespace RegisterWindowBuilder
 
             // The cell turns green while the slider differs from the value it was created with,
             // and grey again when it returns to that value.
-            if ((decimal)((MACTrackBar)sender).DefaultValue != value)
+            if (((MACTrackBar)sender).DefaultValue != value)
             {
                 // change color 
                 this.tbl.Controls[((MACTrackBar)sender).ControlIndex - 1].BackColor = Color.DarkSeaGreen;
@@ -554,8 +554,7 @@ namespace RegisterWindowBuilder
     
             }
 
-            ((Analog.FixInt.IntField)(
-                reg.Fields[((MACTrackBar)sender).Field] as Analog.FixInt.IntField)).Data = (int)value;    
+            (reg.Fields[((MACTrackBar)sender).Field] as Analog.FixInt.IntField).Data = (int)value;    
 
         }
 
@@ -696,7 +695,7 @@ namespace RegisterWindowBuilder
                     int value = int.Parse(SettingsFile.GetAttribute("value"));
                     if (SettingsFile.GetAttribute("type") != "null" && SettingsFile.GetAttribute("type") != "RegisterError")
                     {
-                        (reg.GetField(fieldname)).Data = int.Parse(SettingsFile.GetAttribute("value"));
+                        reg.GetField(fieldname).Data = value;
                     }
                 }
             }
@@ -773,7 +772,6 @@ namespace RegisterWindowBuilder
                 this.flag = 1;
                 int _val_length = package.values.Length;
                 byte[] read_data = new byte[_val_length];
-                uint addy = package.address;
                 byte[] address_rw = new byte[this._NumRegAddrBytes];
                 int address_rw_Counter = 0;
 
@@ -794,7 +792,7 @@ namespace RegisterWindowBuilder
                             // unchanged.
                             try
                             {
-                                ((Analog.FixInt.Register)reg).SetBytes(read_data, 0);
+                                reg.SetBytes(read_data, 0);
                             }
                             catch { };
                         };
@@ -809,7 +807,7 @@ namespace RegisterWindowBuilder
                         {
                             try
                             {
-                                ((Analog.FixInt.Register)reg).SetBytes(read_data, 0);
+                                reg.SetBytes(read_data, 0);
                             }
                             catch { };
                         };
@@ -820,7 +818,7 @@ namespace RegisterWindowBuilder
                         {
                             try
                             {
-                                ((Analog.FixInt.Register)reg).SetBytes(read_data, 0);
+                                reg.SetBytes(read_data, 0);
                             }
                             catch { };
                         };
@@ -845,39 +843,29 @@ namespace RegisterWindowBuilder
 
         private void ckbx_CheckedChanged(object sender, EventArgs e)
         {
-            //Get the register name from the checkbox name.
- 
-            RegCheckBox ckbx = new RegCheckBox();
-            ckbx = sender as RegCheckBox;
+            RegCheckBox ckbx = sender as RegCheckBox;
 
-            string register_name = ckbx.Name;
-
-            List<string> temp_settings = new List<string>();
-
-            
             // Convert.ToInt32(bool) gives 1 or 0, so it compares directly with the integer
             // DefaultValue.
             if(ckbx.DefaultValue != Convert.ToInt32(ckbx.Checked))
             {
                 // change color 
-                this.tbl.Controls[((RegCheckBox)sender).ControlIndex - 1].BackColor = Color.DarkSeaGreen;
+                this.tbl.Controls[ckbx.ControlIndex - 1].BackColor = Color.DarkSeaGreen;
            
             }
             else
             {
                 // change color
-                this.tbl.Controls[((RegCheckBox)sender).ControlIndex - 1].BackColor = Color.LightGray;
+                this.tbl.Controls[ckbx.ControlIndex - 1].BackColor = Color.LightGray;
             }
-            temp_settings = ckbx.Names;
-
             if (ckbx.Checked)
             {
-                ckbx.Text = temp_settings[ckbx.NextTagPointer];
+                ckbx.Text = ckbx.Names[ckbx.NextTagPointer];
                 ckbx.BackColor = Color.YellowGreen;
             }
             else
             {
-                ckbx.Text = temp_settings[ckbx.TagPointer];
+                ckbx.Text = ckbx.Names[ckbx.TagPointer];
                 ckbx.BackColor = Color.IndianRed;
             }
             
@@ -982,8 +970,7 @@ namespace RegisterWindowBuilder
             object temp = assy.GetType().InvokeMember(name, BindingFlags.DeclaredOnly | BindingFlags.Public  | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.GetProperty, null, assy, null);
             Analog.FixInt.Register reg = temp as Analog.FixInt.Register;
 
-            string sender_name = (sender as Button).Name;
-            sender_name = reg_name + "Writetxbxw";
+            string sender_name = reg_name + "Writetxbxw";
 
             foreach (TextBox txt in this.list_txtbx_write)
             {
@@ -1106,7 +1093,6 @@ namespace RegisterWindowBuilder
 
         private void binw_rad_CheckedChanged(object sender, EventArgs e)
         {
-            string name = (sender as RadioButton).Name;
         }
 
         /// <summary>
@@ -1131,7 +1117,6 @@ namespace RegisterWindowBuilder
                 {
                     temp = "\b01";
                 }
-                string name = (sender as TextBox).Name;
                 // Setting Handled to true suppresses the key, so the rejected character never
                 // reaches the box.
                 e.Handled = !temp.Contains(e.KeyChar.ToString());
@@ -1153,7 +1138,6 @@ namespace RegisterWindowBuilder
                 {
                     temp = "\b01";
                 }
-                string name = (sender as TextBox).Name;
                 e.Handled = !temp.Contains(e.KeyChar.ToString());
             }
         }
