@@ -39,12 +39,12 @@ namespace RegisterWindowBuilder.Tests
         /// <summary>
         /// Writes a map of one register, named Reg at 0x0012, with the given fields.
         /// </summary>
-        public static string Map(string fields, string communication = "I2C", string chip = "TestChip", int bitlength = 8)
+        public static string Map(string fields, string communication = "I2C", string chip = "TestChip")
         {
             string path = Path.Combine(Path.GetTempPath(), chip + ".xml");
             File.WriteAllText(path, "<registerMap chipname=\"" + chip + "\" communication=\"" + communication +
                 "\" i2cAddress=\"0x38\" regAddressSize=\"2\"><registerData name=\"Reg\" alias=\"R\" addressStart=\"0x0012\"" +
-                " addressStop=\"0x0012\" read=\"1\" write=\"1\" bitlength=\"" + bitlength + "\">" + fields + "</registerData></registerMap>");
+                " addressStop=\"0x0012\" read=\"1\" write=\"1\" bitlength=\"8\">" + fields + "</registerData></registerMap>");
             return path;
         }
 
